@@ -7,24 +7,22 @@ public static class SwapShader
     public static void Init(GameObject gameObject)
     {
         // Inactive children are included so state objects that start hidden get the same shaders.
-        Renderer[] componentsInChildren = gameObject.GetComponentsInChildren<Renderer>(includeInactive: true);
-        foreach (Renderer renderer in componentsInChildren)
+        foreach (Renderer renderer in gameObject.GetComponentsInChildren<Renderer>(includeInactive: true))
         {
-            if (!(renderer == null))
+            if (renderer != null)
             {
-                Material[] sharedMaterials = renderer.sharedMaterials;
-                foreach (Material material in sharedMaterials)
+                foreach (Material material in renderer.sharedMaterials)
                 {
-                    if (!(material == null))
+                    if (material != null)
                     {
                         // A shader is looked up again by its own name so materials from the bundle
                         // use the game's copy of that shader; any other shader is left as it is.
                         material.shader = material.shader.name switch
                         {
-                            "Custom/Piece" => Shader.Find("Custom/Piece"), 
-                            "Custom/FlowOpaque" => Shader.Find("Custom/FlowOpaque"), 
-                            "Custom/StaticRock" => Shader.Find("Custom/StaticRock"), 
-                            _ => material.shader, 
+                            "Custom/Piece" => Shader.Find("Custom/Piece"),
+                            "Custom/FlowOpaque" => Shader.Find("Custom/FlowOpaque"),
+                            "Custom/StaticRock" => Shader.Find("Custom/StaticRock"),
+                            _ => material.shader,
                         };
                     }
                 }
