@@ -58,7 +58,7 @@ public class CrystalCollector : MonoBehaviour, Hoverable, Interactable
 		m_nview = GetComponent<ZNetView>();
 		m_collider = GetComponentInChildren<Collider>();
 		m_piece = GetComponent<Piece>();
-		if (!(m_nview.GetZDO() == null))
+		if (m_nview.GetZDO() != null)
 		{
 			// Only the owner seeds the timestamp, and only when none is stored, so a reload keeps
 			// the earlier time.
@@ -77,7 +77,7 @@ public class CrystalCollector : MonoBehaviour, Hoverable, Interactable
 	public string GetHoverText()
 	{
 		// Players without build access see only the name and a no-access line, never the level.
-		if (!PrivateArea.CheckAccess(base.transform.position, 0f, flash: false))
+		if (!PrivateArea.CheckAccess(transform.position, 0f, flash: false))
 		{
 			return Localization.instance.Localize(m_name + "\n$bcc_noaccess");
 		}
@@ -111,7 +111,7 @@ public class CrystalCollector : MonoBehaviour, Hoverable, Interactable
 			return false;
 		}
 		// Without access the use still counts as handled, so nothing else responds to the key.
-		if (!PrivateArea.CheckAccess(base.transform.position, 0f, flash: true))
+		if (!PrivateArea.CheckAccess(transform.position, 0f, flash: true))
 		{
 			return true;
 		}
@@ -167,8 +167,8 @@ public class CrystalCollector : MonoBehaviour, Hoverable, Interactable
 		// a unit, so the drops do not land on one point.
 		for (int i = 0; i < level; i++)
 		{
-			Vector2 vector = UnityEngine.Random.insideUnitCircle * 0.5f;
-			Vector3 position = m_output.position + new Vector3(vector.x, 0.25f * (float)i, vector.y);
+			Vector2 offset = UnityEngine.Random.insideUnitCircle * 0.5f;
+			Vector3 position = m_output.position + new Vector3(offset.x, 0.25f * i, offset.y);
 			UnityEngine.Object.Instantiate(m_CrystalItem, position, Quaternion.identity);
 		}
 		// The level is cleared after spawning, then every peer is told to refresh visuals, because
@@ -181,9 +181,9 @@ public class CrystalCollector : MonoBehaviour, Hoverable, Interactable
 	{
 		// A missing last-time value defaults to now, so the first reading gives zero elapsed
 		// seconds instead of the whole game clock.
-		DateTime dateTime = new DateTime(m_nview.GetZDO().GetLong(ZDOVars.s_lastTime, ZNet.instance.GetTime().Ticks));
+		DateTime lastTime = new DateTime(m_nview.GetZDO().GetLong(ZDOVars.s_lastTime, ZNet.instance.GetTime().Ticks));
 		DateTime time = ZNet.instance.GetTime();
-		TimeSpan timeSpan = time - dateTime;
+		TimeSpan timeSpan = time - lastTime;
 		// Reading also stamps the new time, so calling this twice in one tick makes the second
 		// call return about zero.
 		m_nview.GetZDO().Set(ZDOVars.s_lastTime, time.Ticks);
@@ -213,7 +213,7 @@ public class CrystalCollector : MonoBehaviour, Hoverable, Interactable
 
 	public int GetLevel()
 	{
-		if (!(m_nview.GetZDO() == null))
+		if (m_nview.GetZDO() != null)
 		{
 			return m_nview.GetZDO().GetInt(ZDOVars.s_level, 0);
 		}
@@ -294,7 +294,7 @@ public class CrystalCollector : MonoBehaviour, Hoverable, Interactable
 	private bool CheckBiome()
 	{
 		// The biome is a bit flag, so any overlap with the configured set counts as a match.
-		return (Heightmap.FindBiome(base.transform.position) & m_biome) != 0;
+		return (Heightmap.FindBiome(transform.position) & m_biome) != 0;
 	}
 
 	private string TimeLeft()
@@ -325,8 +325,7 @@ public class CrystalCollector : MonoBehaviour, Hoverable, Interactable
 
 	public void SetAnimation(bool active)
 	{
-		Animator[] animators = m_animators;
-		foreach (Animator animator in animators)
+		foreach (Animator animator in m_animators)
 		{
 			// Animators on inactive objects are skipped, so only the visible model variant is
 			// updated.
