@@ -13,7 +13,7 @@ public static class CollectorSetup
 		// The station needs a workbench nearby to be built.
 		piece.m_craftingStation = zScene.GetPrefab("piece_workbench").GetComponent<CraftingStation>();
 		// Each requirement has m_recover set, so materials return when the piece is taken down.
-		piece.m_resources = new Piece.Requirement[5]
+		piece.m_resources = new Piece.Requirement[]
 		{
 			new Piece.Requirement
 			{
@@ -63,7 +63,7 @@ public static class CollectorSetup
 		collector.m_secPerUnit = Plugin._secPerUnit.Value;
 		collector.m_maxCrystal = Plugin._maxCrystal.Value;
 		collector.m_CrystalItem = ObjectDB.instance.GetItemPrefab("Crystal").GetComponent<ItemDrop>();
-		collector.m_outputEffect.m_effectPrefabs = new EffectList.EffectData[2]
+		collector.m_outputEffect.m_effectPrefabs = new EffectList.EffectData[]
 		{
 			new EffectList.EffectData
 			{
@@ -80,7 +80,7 @@ public static class CollectorSetup
 		};
 		// The order here does not matter, because SetAnimation updates every active animator
 		// alike.
-		collector.m_animators = new Animator[3]
+		collector.m_animators = new Animator[]
 		{
 			Utils.FindChild(Plugin._crystalCollector.transform, "CollectorHigh").GetComponent<Animator>(),
 			Utils.FindChild(Plugin._crystalCollector.transform, "CollectorWorn").GetComponent<Animator>(),
@@ -93,7 +93,7 @@ public static class CollectorSetup
 		collector.m_halfEmpty = Utils.FindChild(Plugin._crystalCollector.transform, "_halfEmpty").gameObject;
 		collector.m_full = Utils.FindChild(Plugin._crystalCollector.transform, "_full").gameObject;
 		// Both flags are set, so the station collects in either biome.
-		collector.m_biome = (Heightmap.Biome.Mountain | Heightmap.Biome.DeepNorth);
+		collector.m_biome = Heightmap.Biome.Mountain | Heightmap.Biome.DeepNorth;
 		Helper.AddClonedObject(zScene, Plugin._crystalCollector, true);
 	}
 }
